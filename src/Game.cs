@@ -126,16 +126,6 @@ public class Game : MonoBehaviour {
         if (Time.time > 2) {
             changeScreen(screenCanvasGroup[1], screenCanvasGroup[0]);
         }
-
-        Setting.Inst.OnLockAllItem();
-
-        // Overwrites every level's saved time, try count and lock state on each subscribe, so
-        // every level opens with a recorded time of 30.
-        for (int i = 0; i < Setting.Inst.ds.levelDataList.Count; i++) {
-            Setting.Inst.ds.levelDataList[i].time = 30;
-            Setting.Inst.ds.levelDataList[i].tryCount = 30;
-            Setting.Inst.ds.levelDataList[i].isLock = false;
-        }
     }
 
     /// <summary>
@@ -202,19 +192,19 @@ public class Game : MonoBehaviour {
         // Screen animator states are reset now and played after the 0.3 s transition.
         if (show == screenCanvasGroup[0]) {
 
-            VUIAnimator.SetDefault("start");
+            VStateAnimator.SetStateValue("start", 0);
             
             Observable.Timer(TimeSpan.FromSeconds(0.3f)).Subscribe(_ => {
-                VUIAnimator.SetState("start", 1);
+                VStateAnimator.PlayAnima("start", 0.3f, 0, 1);
             });
         }
 
         if (show == screenCanvasGroup[1]) {
 
-            VUIAnimator.SetDefault("choose");
+            VStateAnimator.SetStateValue("choose", 0);
 
             Observable.Timer(TimeSpan.FromSeconds(0.3f)).Subscribe(_ => {
-                VUIAnimator.SetState("choose", 1);
+                VStateAnimator.PlayAnima("choose", 0.3f, 0, 1);
             });
 
             ShowLevels();

@@ -95,12 +95,12 @@ public class HeroObject : WorldObject
                 if(UnityEngine.Random.value<0.1f)
                     AdmobController.Instance.VideoAdsShow();
             }
-            // The pause menu opens 2.5 s later, after the splash and bounce play out.
+            // The failed overlay opens 2.5 s later, after the splash and bounce play out.
             Observable.Timer(TimeSpan.FromSeconds(2.5))
                         .TakeUntilDisable(this)
                         .Subscribe(_ =>
                         {
-                            GameMode.Inst.pause.PauseOn();
+                            GameMode.Inst.pause.PauseOn(1);
                         });
             collider.enabled = false;
         }
@@ -124,7 +124,7 @@ public class HeroObject : WorldObject
                         .TakeUntilDisable(this)
                         .Subscribe(_ =>
                         {
-                            GameMode.Inst.pause.PauseOn();
+                            GameMode.Inst.pause.PauseOn(1);
                         });
         }
         // Both death paths end with the die sound.

@@ -103,11 +103,12 @@ public class VSound : MonoBehaviour
     /// Reuses the first entry with this name that is idle; with isUnique any entry matches, so a
     /// playing one is restarted rather than layered.
     /// </summary>
-    public static VAudioSource Play(string clipName, bool isLoop = false, bool isUnique = true, bool destroy = true)
+    public static VAudioSource Play(string clipName, bool isLoop = false, bool isUnique = true, bool destroy = true, bool pitch = false)
     {
         var clip = clips.FirstOrDefault(x => x.clipName == clipName && (!x.source.isPlaying || isUnique));
         if (clip != null)
         {
+            if (pitch) clip.source.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
             clip.source.Play();
             return clip;
         }
@@ -116,6 +117,7 @@ public class VSound : MonoBehaviour
         // Loop is only set on a newly created source, so a reused entry keeps the loop setting it
         // was created with.
         newSource.source.loop |= isLoop;
+        if (pitch) newSource.source.pitch = UnityEngine.Random.Range(0.8f, 1.2f);
         newSource.source.Play();
 
         return newSource;

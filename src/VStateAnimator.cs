@@ -50,9 +50,11 @@ public class VStateAnimator : MonoBehaviour
 
     public void Change()
     {
-        // 1.25 gives ind 1, procA 0.75, procB 0.25. Values below 0 or at or past the last index
-        // are ignored, so with 3 states 2.0 is never applied.
+        // 1.25 gives ind 1, procA 0.75, procB 0.25. The last index puts the last state in full
+        // (with 3 states 2.0 gives state 2); values below 0 or past the last index are ignored.
         int ind = Mathf.FloorToInt(stateValue.Value);
+        if (ind > 0 && ind == stateList.Count - 1 && stateValue.Value == ind)
+            ind--;
         if (stateList.Count <= ind+1 || stateValue.Value < 0)
         {
             return;
