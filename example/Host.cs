@@ -30,7 +30,7 @@ public static class Host
         if (!Engine.quit) Engine.Quit();
     }
 
-    // A fresh engine with scene `scene` loaded as the player starts it.
+    // A fresh engine with scene `scene` loaded as the player starts it, and its first frame run.
     public static void Start(int scene)
     {
         Engine.Reset();
@@ -38,6 +38,7 @@ public static class Host
         Engine.sceneBuilder = Build;
         BuildAssets();
         Engine.LoadScene(scene);
+        Engine.Frame();
     }
 
     public static void Run(string line)

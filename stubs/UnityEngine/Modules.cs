@@ -68,7 +68,7 @@ namespace UnityEngine
     public static class Application
     {
         public static SystemLanguage systemLanguage =>
-            (CultureInfo.CurrentUICulture.Name + Environment.GetEnvironmentVariable("LANG")).StartsWith("ru") ? SystemLanguage.Russian : SystemLanguage.English;
+            CultureInfo.CurrentUICulture.Name.StartsWith("ru") ? SystemLanguage.Russian : SystemLanguage.English;
         public static void OpenURL(string url) => Engine.Log("url: " + url);
         public static void Quit()
         {
