@@ -8,7 +8,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public static Vector2 up => new Vector2(0, 1);
         public static Vector2 right => new Vector2(1, 0);
         public float magnitude => MathF.Sqrt(x * x + y * y);
@@ -41,8 +40,6 @@ namespace UnityEngine
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -146,8 +143,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Infinity = float.PositiveInfinity, Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI;
-        public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static float Clamp01(float v) => Clamp(v, 0, 1);
+        public static float Clamp01(float v) => Math.Clamp(v, 0, 1);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     }

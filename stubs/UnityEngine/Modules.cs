@@ -33,7 +33,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -174,8 +174,7 @@ namespace UnityEngine
     public sealed class Rigidbody2D : Component
     {
         public bool simulated = true;
-        public Vector2 velocity;
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => velocity += force;
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { }
     }
 
     public struct ContactPoint2D
