@@ -148,6 +148,7 @@ public static class Host
         a.stateList.Add(new VStateAnimator.State(new Vector3(0, -200), Vector3.zero, Vector3.one * 0.5f));
         a.stateList.Add(new VStateAnimator.State(Vector3.zero, Vector3.zero, Vector3.one));
         a.stateValue.Value = value;
+        a.transform.localScale = Vector3.one * 0.5f;
         return a;
     }
 
