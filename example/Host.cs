@@ -26,7 +26,10 @@ public static class Host
         Start(args.Length > 0 ? int.Parse(args[0]) : 0);
         string line;
         while (!Engine.quit && (line = Console.ReadLine()) != null)
-            Run(line);
+        {
+            try { Run(line); }
+            catch (ArgumentException e) { Console.WriteLine(e.Message); }
+        }
         if (!Engine.quit) Engine.Quit();
     }
 
@@ -86,6 +89,7 @@ public static class Host
             if (shows.Count > 0) Engine.Log(Path(go.transform) + ": " + string.Join(", ", shows));
         }
         var s = Setting.Inst;
+        if (!s) return;
         Engine.Log($"coins {s.ds.coin}, chosen level {s.gb.choose}");
         for (int i = 0; i < s.ds.levelDataList.Count; i++)
         {
