@@ -7,8 +7,8 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
     public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InOutSine, InQuart, OutQuart, InBack, OutBack }
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum LoopType { Restart, Yoyo }
+    public enum RotateMode { Fast, FastBeyond360 }
     public delegate void TweenCallback();
     public delegate void TweenCallback<in T>(T value);
 
@@ -49,16 +49,10 @@ namespace DG.Tweening
             if (elapsed >= full) { onComplete?.Invoke(); Kill(); }
         }
 
-        public void Kill(bool complete = false)
+        public void Kill()
         {
             if (killed) return;
             killed = true;
-            if (complete && loops > 0)
-            {
-                if (!started) { started = true; Start(); }
-                Goto(Full);
-                onComplete?.Invoke();
-            }
             DOTween.live.Remove(this);
             if (this is Sequence s) foreach (var c in s.items) c.Kill();
         }
@@ -127,12 +121,12 @@ namespace DG.Tweening
 
         public static Sequence Sequence() => Add(new Sequence());
 
-        public static int Kill(object targetOrId, bool complete = false)
+        public static int Kill(object targetOrId)
         {
             int n = 0;
             if (targetOrId != null)
                 foreach (var t in live.ToArray())
-                    if (!t.killed && (Equals(t.id, targetOrId) || Equals(t.target, targetOrId))) { t.Kill(complete); n++; }
+                    if (!t.killed && (Equals(t.id, targetOrId) || Equals(t.target, targetOrId))) { t.Kill(); n++; }
             return n;
         }
 

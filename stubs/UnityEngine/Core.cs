@@ -18,7 +18,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => Alive(o);
         public static bool operator ==(Object a, Object b) => Alive(a) || Alive(b) ? ReferenceEquals(a, b) : true;
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override string ToString() => name;
 
         public static void Destroy(Object obj, float t = 0) => Engine.Destroy(obj, t);
         public static void DontDestroyOnLoad(Object target)
