@@ -83,8 +83,8 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public T GetComponent<T>() => components.Where(c => c).OfType<T>().FirstOrDefault();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            Engine.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+        public T[] GetComponentsInChildren<T>() =>
+            Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
         public T[] GetComponents<T>() => components.Where(c => c).OfType<T>().ToArray();
 
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -100,7 +100,7 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
     }
 
     public class Behaviour : Component

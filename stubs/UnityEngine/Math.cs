@@ -101,10 +101,6 @@ namespace UnityEngine
             return new Vector3(r.x, r.y, r.z);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-        public override bool Equals(object o) => o is Quaternion q && q == this;
-        public override int GetHashCode() => w.GetHashCode();
         public override string ToString() => eulerAngles.ToString();
     }
 
@@ -124,7 +120,6 @@ namespace UnityEngine
     public struct Color32
     {
         public byte r, g, b, a;
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     }
 
