@@ -164,9 +164,10 @@ public static class Host
         for (int i = 0; i < 12; i++)
         {
             db.levelList.Add(new DataBase.LevelSet { timeStar = new List<float> { 10 + 2 * i, 20 + 4 * i } });
-            if (i > 0) db.lockList.Add(new DataBase.ItemLock("choose", i, i % 2 == 1 ? -1 : 100));
+            db.lockList.Add(new DataBase.ItemLock("choose", i, i == 0 ? 0 : i % 2 == 1 ? -1 : 100));
         }
         ab = ScriptableObject.CreateInstance<AccountBase>();
+        ab.accounts[0].value[4] = "https://privacy.example/policy";
         gb = ScriptableObject.CreateInstance<GameBase>();
 
         levels = Enumerable.Range(0, 12).Select(LevelPrefab).ToList();
@@ -272,7 +273,8 @@ public static class Host
             sw.spriteList.AddRange(new[] { Spr(type + "_off"), Spr(type + "_on") });
         }
         Img("cheatBtn", start, "cheat");
-        Img("ads", start, "ads").gameObject.AddComponent<Button>().onClick.AddListener(game.btnShowAds);
+        foreach (var screen in new[] { start, game.screenCanvasGroup[1].transform })
+            Img("ads", screen, "ads").gameObject.AddComponent<Button>().onClick.AddListener(game.btnShowAds);
         var policy = Img("PolicyLink", start, "policy_link").gameObject.AddComponent<PolicyLink>();
         policy.gameObject.AddComponent<Button>().onClick.AddListener(policy.PrivacyPolicyURL);
 

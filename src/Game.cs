@@ -121,6 +121,10 @@ public class Game : MonoBehaviour {
             }
         }).AddTo(this);
 
+        // A level opened on its button is shown at once.
+        foreach (var level in levelList)
+            level.GetComponent<VButtonLock>().numLock.Where(x => x == 0).Subscribe(_ => ShowLevels()).AddTo(this);
+
         // After the first two seconds of app time, a reload of this scene opens on the
         // level-choice screen, not the start screen.
         if (Time.time > 2) {
@@ -220,8 +224,9 @@ public class Game : MonoBehaviour {
             Text numberText = levelList[i].GetChild(1).GetComponent<Text>();
             Image lvlBtn = levelList[i].GetComponent<Image>();
 
-            // Locked levels hide their number and stop catching taps.
-            if (Setting.Inst.ds.levelDataList[i].isLock) {
+            // Locked levels hide their number and stop catching taps; an ad or a purchase opens
+            // the level's "choose" item instead.
+            if (Setting.Inst.ds.levelDataList[i].isLock && Setting.Inst.GetSaveLockValue("choose" + i)) {
                 numberText.gameObject.SetActive(false);
                 lvlBtn.raycastTarget = false;
             }

@@ -135,6 +135,7 @@ public class GameMode : MonoBehaviour {
         disLevel.Clear();
         levelTrans.localRotation = Quaternion.identity;
         pause.gameObject.SetActive(false);
+        pause.typePause.Value = 0;
 
         foreach (var obj in FindObjectsOfType<Level>()) {
             obj.DestroyLevel();

@@ -47,8 +47,7 @@ public class JobTests : Play
         Run("tap more", "tap policy", "tap PolicyLink");
         Assert.True(Logged("analytics: more_games"));
         Assert.True(Logged("url: market://search?q=pub:LanreNor"));
-        Assert.True(Logged("url: none"));
-        Assert.True(Logged("url: https://privacy.example/policy"));
+        Assert.Equal(2, Count("url: https://privacy.example/policy"));
     }
 
     [Fact]
@@ -88,6 +87,8 @@ public class JobTests : Play
         Start();
         Run("press cheatBtn", "wait 5.1");
         Assert.All(Saved.itemLockList, i => Assert.False(i.isLock));
+        Run("release cheatBtn", "tap play", "wait 1", "tap choose3", "wait 1");
+        Assert.Equal("Level3(Clone)", GameMode.Inst.currentLevel.name);
     }
 
     [Fact]
@@ -211,6 +212,9 @@ public class JobTests : Play
         Run("key Escape");
         Assert.Null(Find("Pause"));
         Assert.True(GameMode.Inst.isPlay.Value);
+        Setting.Inst.OnLockSaveItem("choose1");
+        Run("touch hero enemy", "wait 2.6", "tap next", "key Escape", "wait 0.1");
+        Assert.Equal("PAUSE", Title);
     }
 
     [Fact]
@@ -245,7 +249,7 @@ public class JobTests : Play
     {
         Start(1);
         var ink = GameMode.Inst.pathInk;
-        Run("touch hero enemy", "wait 0.1", "ink 10 20");
+        Run("touch hero enemy", "ink 10 20");
         Assert.Equal(1, ink.childCount);
         Assert.Equal(1, Count("sound: splash"));
         Run("tap restart", "wait 10.5");
@@ -257,30 +261,30 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J18_LockedItemsOpenByAdOrCoinsOrGiveCoinsForAnAd()
+    public void J18_LockedLevelsOpenByAdOrCoinsOrGiveCoinsForAnAdAndCanBePlayed()
     {
         Start();
         var s = Setting.Inst;
-        s.ds.levelDataList[1].isLock = s.ds.levelDataList[2].isLock = false;
-        Run("tap play", "wait 1", "tap choose1");
-        Assert.Equal("Open new element for viewing ads?", Find<Text>("message").text);
-        Run("tap popup_ok");
-        Assert.False(s.GetSaveLockValue("choose1"));
-        Assert.False(Find("choose1").transform.GetChild(0).gameObject.activeSelf);
-        Run("tap choose2");
+        Text Number(int i) => Find("choose" + i).transform.GetChild(1).GetComponent<Text>();
+        Run("tap play", "wait 1", "tap choose2/coin");
         Assert.Equal("0 / 100\n+50", Find<Text>("message").text);
         Run("tap popup_ok");
         Assert.Equal(50, s.COIN.Value);
         Assert.True(s.GetSaveLockValue("choose2"));
-        s.COIN.Value = 150;
-        Run("tap choose2");
+        Run("tap ads", "tap popup_ok", "tap choose2/coin");
         Assert.Equal("-100", Find<Text>("message").text);
         Run("tap popup_ok");
-        Assert.Equal(50, Saved.coin);
-        Assert.False(Find("choose2").transform.GetChild(2).gameObject.activeSelf);
-        Run("tap choose2", "wait 0.2");
-        Assert.Equal(2, s.gb.choose);
-        Assert.True(Logged("scene loaded: 1"));
+        Assert.Equal(0, Saved.coin);
+        Assert.Equal("3", Number(2).text);
+        Assert.Null(Find("choose2/coin"));
+        Run("tap choose1/lock");
+        Assert.Equal("Open new element for viewing ads?", Find<Text>("message").text);
+        Run("tap popup_ok");
+        Assert.True(Number(1).gameObject.activeSelf);
+        Assert.Equal("2", Number(1).text);
+        Run("tap choose1", "wait 1");
+        Assert.Equal("Level1(Clone)", GameMode.Inst.currentLevel.name);
+        NoExceptions();
     }
 
     [Fact]

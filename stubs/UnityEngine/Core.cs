@@ -87,7 +87,10 @@ namespace UnityEngine
             Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
         public T[] GetComponents<T>() => components.Where(c => c).OfType<T>().ToArray();
 
-        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        // A name with '/' is a path: the object and then its parents, back to front, bear those names.
+        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.activeInHierarchy && Named(g.transform, name.Split('/')));
+        static bool Named(Transform t, string[] path) =>
+            t && t.name == path[^1] && (path.Length == 1 || Named(t.parent, path[..^1]));
 
         internal void RaiseDisable() => onDisable?.Invoke();
         internal void RaiseDestroy() => onDestroy?.Invoke();
