@@ -73,8 +73,8 @@ public class Level : MonoBehaviour {
         heroCount.TakeUntilDisable (this).Where (x => x == 0).Take (1).Subscribe (_ => {
             isCompleted.Value = true;
             Setting.Inst.OnLockSaveItem("choose" + (Setting.Inst.gb.choose + 1), false);
-            // Unlocks the next level; on the last level this index is past the end of
-            // levelDataList.
+            // Unlocks the next level; on the last level this is the 13th entry that LoadProgress
+            // creates beyond the 12 levels.
             Setting.Inst.ds.levelDataList[Setting.Inst.gb.choose + 1].isLock = false;
 
             // Analytics First Level

@@ -24,7 +24,7 @@ public class Shooter : MonoBehaviour
 		if( Input.GetMouseButtonDown( 0 ) )
 		{
 			// Only colliders on splatterLayer count; a miss spawns nothing.
-			var hit = Physics2D.Raycast( transform.position, aimPoint, Mathf.Infinity, splatterLayer );	// Поиск вдоль луча
+			var hit = Physics2D.Raycast( transform.position, aimPoint - (Vector2)transform.position, Mathf.Infinity, splatterLayer );	// Поиск вдоль луча
 			if( hit )
 				Instantiate( splatter, hit.point, Quaternion.identity );
 		}

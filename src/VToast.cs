@@ -43,7 +43,7 @@ public class VToast : MonoBehaviour {
 		uiText.text = msg;
 		// SetUpdate(true) runs the fade on unscaled time, so it still plays when timeScale is 0.
 		canvasGroup.DOFade(1, animaTime).SetUpdate(true);
-		Observable.Timer(TimeSpan.FromSeconds(showTime))
+		Observable.Timer(TimeSpan.FromSeconds(showTime), Scheduler.MainThreadIgnoreTimeScale)
 			.TakeUntilDisable(this)
 			.Subscribe(_ =>
 		          {

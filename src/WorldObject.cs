@@ -55,7 +55,7 @@ public abstract class WorldObject : MonoBehaviour
 		// isActive turns true at once, before the one-second tween ends.
 		float t = 1f;
 		mainRect.DOLocalMove(startPos, t);
-		mainRect.DORotate(startRot, t);
+		mainRect.DOLocalRotate(startRot, t);
 		mainRect.DOScale(startScale, t);
 		isActive.Value = true;
 	}

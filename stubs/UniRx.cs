@@ -63,7 +63,7 @@ namespace UniRx
     // The engine calls Tick after each frame's Updates and Reset between tests.
     internal static class FrameClock
     {
-        internal static HistoricalScheduler Scheduler = new HistoricalScheduler();
+        internal static HistoricalScheduler Scheduler = new HistoricalScheduler(), Unscaled = new HistoricalScheduler();
         internal static RS.Subject<long> Update = new RS.Subject<long>();
         static long frame;
         internal static void Tick()
@@ -71,15 +71,25 @@ namespace UniRx
             // Scaled time, rounded to whole ticks so 50 frames of 0.02f make exactly 1 s.
             try { Scheduler.AdvanceBy(TimeSpan.FromTicks((long)Math.Round(Time.deltaTime * (double)TimeSpan.TicksPerSecond))); }
             finally { Scheduler.Stop(); } // a throwing callback must not leave it "running"
+            try { Unscaled.AdvanceBy(TimeSpan.FromTicks((long)Math.Round(Time.unscaledDeltaTime * (double)TimeSpan.TicksPerSecond))); }
+            finally { Unscaled.Stop(); }
             Update.OnNext(++frame);
         }
-        internal static void Reset() { Scheduler = new HistoricalScheduler(); Update = new RS.Subject<long>(); frame = 0; }
+        internal static void Reset() { Scheduler = new HistoricalScheduler(); Unscaled = new HistoricalScheduler(); Update = new RS.Subject<long>(); frame = 0; }
+    }
+
+    // UniRx's scheduler handle; the only one the game names is the main-thread clock that ignores Time.timeScale.
+    public interface IScheduler { }
+    public static class Scheduler
+    {
+        public static readonly IScheduler MainThreadIgnoreTimeScale = new Unscaled();
+        sealed class Unscaled : IScheduler { }
     }
 
     public static class Observable
     {
         // The clock is read at subscribe time, so nothing holds a scheduler from before a Reset.
-        static IObservable<T> OnClock<T>(Func<IScheduler, IObservable<T>> f) => Rx.Defer(() => f(FrameClock.Scheduler));
+        static IObservable<T> OnClock<T>(Func<HistoricalScheduler, IObservable<T>> f) => Rx.Defer(() => f(FrameClock.Scheduler));
         static IObservable<bool> When(Action<Action> add, Action<Action> remove) => Rx.Create<bool>(o =>
         {
             Action h = () => o.OnNext(true);
@@ -88,6 +98,7 @@ namespace UniRx
         });
 
         public static IObservable<long> Timer(TimeSpan dueTime) => OnClock(s => Rx.Timer(dueTime, s));
+        public static IObservable<long> Timer(TimeSpan dueTime, IScheduler unscaled) => Rx.Defer(() => Rx.Timer(dueTime, FrameClock.Unscaled));
         public static IObservable<long> Interval(TimeSpan period) => OnClock(s => Rx.Interval(period, s));
         public static IObservable<long> EveryUpdate() => Rx.Defer(() => FrameClock.Update);
 

@@ -20,6 +20,7 @@ public class JobTests : Play
         var again = Setting.Inst.LoadProgress();
         Assert.False(again.levelDataList[0].isLock);
         Assert.All(again.levelDataList.Skip(1), l => Assert.True(l.isLock));
+        Assert.All(Setting.Inst.ds.levelDataList.Skip(1), l => Assert.True(l.isLock));
         Assert.Equal(Vector3.one, Find("anim_start").transform.localScale);
         NoExceptions();
     }
@@ -337,6 +338,11 @@ public class JobTests : Play
         Assert.Equal(1, Find<CanvasGroup>("Toast").alpha);
         Run("wait 1");
         Assert.Equal(0, Find<CanvasGroup>("Toast").alpha);
+        Start(1);
+        Run("tap pause");
+        VToast.showEvent.OnNext("paused");
+        Run("wait 1.3");
+        Assert.Equal(0, Find<CanvasGroup>("Toast").alpha);
     }
 
     [Fact]
@@ -416,6 +422,8 @@ public class JobTests : Play
         }
         Run("click 540 1500", "wait 0.1");
         Assert.Equal(2, Object.FindObjectsOfType<Splatter>().Length);
+        Run("move Shooter 0 -3", "click 924 960", "wait 0.1");
+        Assert.Equal(4, Object.FindObjectsOfType<Splatter>().Length);
     }
 
     [Fact]
