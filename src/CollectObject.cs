@@ -72,10 +72,9 @@ public class CollectObject : WorldObject
                 .Delay(TimeSpan.FromSeconds(UnityEngine.Random.value/2f))
                 .Subscribe(_ =>
                     {
-                        float x = UnityEngine.Random.Range(0.9f, 1.1f);
                         // Alternates above and below 1 each tick; Y is 2 - x, so x 1.08 gives Y
                         // 0.92.
-                        x = image.transform.localScale.x < 1 ? UnityEngine.Random.Range(1.05f, 1.1f) : UnityEngine.Random.Range(0.9f, 0.95f);
+                        float x = image.transform.localScale.x < 1 ? UnityEngine.Random.Range(1.05f, 1.1f) : UnityEngine.Random.Range(0.9f, 0.95f);
                         image.transform.DOScaleX(x, timeAnima).SetEase(Ease.InOutSine);
                         image.transform.DOScaleY(2 - x, timeAnima).SetEase(Ease.InOutSine);
                             

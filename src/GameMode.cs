@@ -148,8 +148,7 @@ public class GameMode : MonoBehaviour {
 
         var ob = levels[Setting.Inst.gb.choose].gameObject.spawnObj(levelTrans);
         ob.SetActive(true);
-        var lvl = ob.GetComponent<Level>();
-        currentLevel = lvl;
+        currentLevel = ob.GetComponent<Level>();
 
         // Buttons are fetched here because the rotation loop reads them every frame.
         leftBtn = VButton.GetButton("rotation", 0);

@@ -35,9 +35,6 @@ public class Level : MonoBehaviour {
     }
 
     void SetStart () {
-        heroList = new List<HeroObject> ();
-        collectList = new List<CollectObject> ();
-
         heroList = GetComponentsInChildren<HeroObject> ().ToList ();
 
         heroCount.Value = heroList.Count;

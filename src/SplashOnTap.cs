@@ -24,8 +24,6 @@ public class SplashOnTap : MonoBehaviour
 			// Finds the 2D collider under the tapped screen point, limited to splatterLayer.
 			var hit = Physics2D.GetRayIntersection( ray, Mathf.Infinity, splatterLayer );	// Поиск на том, куда указывает луч
 			// A tap on empty space spawns nothing.
-			if( hit.collider == null )
-				return;
 			if( hit.collider != null )
 				Instantiate( splatter, hit.point, Quaternion.identity );
 		}
