@@ -9,11 +9,11 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// One test a job of ../shared/JOBS.md, through the host's scenes and events.
+// One test for each thing the game does, through the host's scenes and events.
 public class JobTests : Play
 {
     [Fact]
-    public void J01_MenuStartCreatesProgressStartsMusicAndShowsStartScreen()
+    public void MenuStartCreatesProgressStartsMusicAndShowsStartScreen()
     {
         Start();
         Assert.True(Logged("sound: music"));
@@ -26,7 +26,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J02_PlaySlidesToLevelsWithNumbersStarsAndHiddenLocks()
+    public void PlaySlidesToLevelsWithNumbersStarsAndHiddenLocks()
     {
         Start();
         Setting.Inst.ds.levelDataList[0].time = 12;
@@ -42,7 +42,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J03_MoreGamesAndPolicyOpenTheirUrls()
+    public void MoreGamesAndPolicyOpenTheirUrls()
     {
         Start();
         Run("tap more", "tap policy", "tap PolicyLink");
@@ -52,7 +52,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J04_BackButtonAndEscapeReturnToStartAndEscapeThereQuits()
+    public void BackButtonAndEscapeReturnToStartAndEscapeThereQuits()
     {
         Start();
         Run("tap play", "wait 1", "tap back_choose", "wait 1");
@@ -67,7 +67,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J05_ChoosingALevelKeepsItsNumberFillsTheLoaderAndOpensScene1()
+    public void ChoosingALevelKeepsItsNumberFillsTheLoaderAndOpensScene1()
     {
         Start();
         Setting.Inst.ds.levelDataList[1].isLock = false;
@@ -83,7 +83,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J06_HoldingCheatFiveSecondsUnlocksEveryItem()
+    public void HoldingCheatFiveSecondsUnlocksEveryItem()
     {
         Start();
         Run("press cheatBtn", "wait 5.1");
@@ -93,7 +93,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J07_AdsButtonGivesCoinsAfterTheAdAndSavesThem()
+    public void AdsButtonGivesCoinsAfterTheAdAndSavesThem()
     {
         Start();
         Run("tap ads");
@@ -106,7 +106,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J08_LevelStartSpawnsLevelMovesHeroesClosesPortalAndCountsTry()
+    public void LevelStartSpawnsLevelMovesHeroesClosesPortalAndCountsTry()
     {
         Start(1);
         var level = GameMode.Inst.currentLevel;
@@ -119,7 +119,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J09_HoldingOneRotationButtonTurnsTheLevelBothStop()
+    public void HoldingOneRotationButtonTurnsTheLevelBothStop()
     {
         Start(1);
         var level = GameMode.Inst.levelTrans;
@@ -132,7 +132,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J10_TimerRunsAndBarAndStarsFollowTimeStar()
+    public void TimerRunsAndBarAndStarsFollowTimeStar()
     {
         Start(1);
         Assert.Equal(128, Find<Image>("star2").rectTransform.anchoredPosition.x, 1);
@@ -144,7 +144,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J11_CollectingPopsItemsAndTheLastOpensThePortal()
+    public void CollectingPopsItemsAndTheLastOpensThePortal()
     {
         Start(1);
         var level = GameMode.Inst.currentLevel;
@@ -161,7 +161,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J12_PortalAbsorbsHeroSavesBestTimeAndNextLevelThenWinOverlay()
+    public void PortalAbsorbsHeroSavesBestTimeAndNextLevelThenWinOverlay()
     {
         Start();
         ToLevel(0);
@@ -180,7 +180,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J13_EnemyContactSplashesAndShowsFailedOverlayAfter2_5s()
+    public void EnemyContactSplashesAndShowsFailedOverlayAfter2_5s()
     {
         Start(1);
         Run("touch hero enemy");
@@ -197,7 +197,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J14_PauseButtonAndEscapeStopTimeCloseAndEscapeResume()
+    public void PauseButtonAndEscapeStopTimeCloseAndEscapeResume()
     {
         Start(1);
         Run("wait 1", "tap pause");
@@ -219,7 +219,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J15_RestartStartsTheLevelAgain()
+    public void RestartStartsTheLevelAgain()
     {
         Start(1);
         Run("touch hero collect0", "wait 1", "tap restart");
@@ -230,7 +230,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J16_OverlayNextOpensNextLevelAndMenuReturnsToLevelChoice()
+    public void OverlayNextOpensNextLevelAndMenuReturnsToLevelChoice()
     {
         Start();
         ToLevel(0);
@@ -246,7 +246,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J17_InkImagesFadeAndGoAndTheNextLevelCleansThem()
+    public void InkImagesFadeAndGoAndTheNextLevelCleansThem()
     {
         Start(1);
         var ink = GameMode.Inst.pathInk;
@@ -262,7 +262,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J18_LockedLevelsOpenByAdOrCoinsOrGiveCoinsForAnAdAndCanBePlayed()
+    public void LockedLevelsOpenByAdOrCoinsOrGiveCoinsForAnAdAndCanBePlayed()
     {
         Start();
         var s = Setting.Inst;
@@ -289,7 +289,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J19_SwitchesTogglePersistExcludeAndMute()
+    public void SwitchesTogglePersistExcludeAndMute()
     {
         Start();
         Run("tap sound", "wait 0.1");
@@ -307,7 +307,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J20_SoundsPlayReuseStopPauseFadeAndOnlyMusicSurvivesALoad()
+    public void SoundsPlayReuseStopPauseFadeAndOnlyMusicSurvivesALoad()
     {
         Start();
         var pop = VSound.Play("pop");
@@ -329,7 +329,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J21_ToastShowsAMessageThenFades()
+    public void ToastShowsAMessageThenFades()
     {
         Start();
         VToast.showEvent.OnNext("hello");
@@ -346,7 +346,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J22_LanguageFollowsTheSystem()
+    public void LanguageFollowsTheSystem()
     {
         var culture = CultureInfo.CurrentUICulture;
         try
@@ -367,7 +367,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J23_AndroidExtrasToastAlertsAndButtonCallbacks()
+    public void AndroidExtrasToastAlertsAndButtonCallbacks()
     {
         Start();
         var extras = Object.FindObjectsOfType<AndroidExtras>().Single();
@@ -386,7 +386,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J24_VideoAdsAtMostOneEvery120sAndOnlyWhenReady()
+    public void VideoAdsAtMostOneEvery120sAndOnlyWhenReady()
     {
         Start();
         Run("wait 1");
@@ -407,7 +407,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J25_TapOrShotOnTheTargetLeavesSplattersAMissNone()
+    public void TapOrShotOnTheTargetLeavesSplattersAMissNone()
     {
         Start(2);
         Run("click 924 960", "wait 0.1");
@@ -427,7 +427,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J26_StateAnimatorBlendsStatesAndTweensByName()
+    public void StateAnimatorBlendsStatesAndTweensByName()
     {
         Start();
         var anim = Find("anim_start").transform;
@@ -447,7 +447,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J27_DragThresholdScalesWithScreenDpi()
+    public void DragThresholdScalesWithScreenDpi()
     {
         Start();
         Run("wait 0.1");
