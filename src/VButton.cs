@@ -132,8 +132,7 @@ public class VButton : MonoBehaviour
 		var vb = listObject.FirstOrDefault( x => x.nameObject == nameObject && x.id == id );
 
 		if ( vb == null ) {
-			var a = Resources.FindObjectsOfTypeAll<VButton>();
-			vb = a.FirstOrDefault( x => x.nameObject == nameObject && x.id == id );
+			vb = Resources.FindObjectsOfTypeAll<VButton>().FirstOrDefault( x => x.nameObject == nameObject && x.id == id );
 
 			if ( vb != null ) {
 				listObject.Add( vb );

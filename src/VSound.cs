@@ -215,7 +215,6 @@ public class VSound : MonoBehaviour
 
     public static VAudioSource FindVAudioSource(string clipName)
     {
-        var sound = clips.FirstOrDefault(x => x.clipName == clipName);
-        return sound;
+        return clips.FirstOrDefault(x => x.clipName == clipName);
     }
 }

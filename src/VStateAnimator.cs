@@ -103,7 +103,6 @@ public class VStateAnimator : MonoBehaviour
     public static VStateAnimator FindAnimator(string nameAnim)
     {
         var allObj = Resources.FindObjectsOfTypeAll<VStateAnimator>().Where(x => x.isScene == true).ToList();
-        var animObj = allObj.FirstOrDefault(x => x.nameObj == nameAnim);
-        return animObj;
+        return allObj.FirstOrDefault(x => x.nameObj == nameAnim);
     }
 }
